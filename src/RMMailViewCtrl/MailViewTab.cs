@@ -418,7 +418,7 @@ namespace RMMailViewCtrl
 
 		private void DeleteMailList()
 		{
-			foreach( ListViewItem lvitem in this.listViewMail.Items ){
+			foreach( ListViewItem lvitem in new System.Collections.ArrayList( this.listViewMail.Items ) ){
 				MailItem item = (MailItem)lvitem;
 				if( item.DeleteFlag == true ){
 					item.Remove();
