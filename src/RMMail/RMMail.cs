@@ -358,6 +358,8 @@ namespace RMMail
 		private void ArrangeTabs(){
 			TabPage selected=tabControlAccount.SelectedTab;
 			TabPage[] pages=tabControlAccount.TabPages.Cast<TabPage>().OrderBy(p=>((AccountSetting)p.Tag).Priority).ToArray();
+			//	Mono では選択中のタブを外すと例外になるので、先に選択を外す
+			tabControlAccount.SelectedIndex=-1;
 			tabControlAccount.TabPages.Clear();
 			foreach(TabPage page in pages){
 				page.Text=((AccountSetting)page.Tag).AccountName;
@@ -470,8 +472,12 @@ namespace RMMail
 				return;
 			}
 			if(MessageBox.Show("アカウント「"+page.Text+"」を削除しますか？","アカウント削除",MessageBoxButtons.YesNo,MessageBoxIcon.Question)==DialogResult.Yes){
+				tabControlAccount.SelectedIndex=-1;
 				tabControlAccount.TabPages.Remove(page);
 				page.Dispose();
+				if(tabControlAccount.TabCount>0){
+					tabControlAccount.SelectedIndex=0;
+				}
 				SaveAccounts();
 			}
 		}

@@ -111,6 +111,15 @@ namespace RMMail.Tests
 				Assert.Equal(1, first.StateImageIndex);
 				Assert.Equal(2, tab.CountMail(1));
 
+				// 選択したメールの本文と添付ファイルを表示し、3秒後に既読にする
+				first.Focused = true;
+				first.Selected = true;
+				string text = Find<RichTextBox>(tab, "textBoxMessage").Text;
+				Assert.Contains("本文です", text);
+				Assert.Contains("a.bin", text);
+				WaitWhile(() => tab.CountMail(1) == 2);
+				Assert.Equal(1, first.State);
+
 				// 2回目の受信は新しいメールだけを加え、サーバーから消えたメールを外す
 				File.Delete(Directory.GetFiles(Path.Combine(server.Folder, "Maildir", "cur"), "1.m*")[0]);
 				server.Deliver("3.m", "Subject: three\n\n3\n");
