@@ -74,12 +74,17 @@ namespace TKMP.Net
 
 		/// <summary>セッションを終了します(削除はここで確定します)。</summary>
 		public void Close(){
-			if(_client == null) return;
+			Quit(_client);
+			_client = null;
+		}
+
+		/// <summary>POP/SMTP のセッションを QUIT で終えて破棄します。</summary>
+		internal static void Quit(MailKit.MailService client){
+			if(client == null) return;
 			try{
-				if(_client.IsConnected) _client.Disconnect(true);
+				if(client.IsConnected) client.Disconnect(true);
 			}finally{
-				_client.Dispose();
-				_client = null;
+				client.Dispose();
 			}
 		}
 
@@ -190,13 +195,8 @@ namespace TKMP.Net
 		}
 
 		public void Close(){
-			if(_client == null) return;
-			try{
-				if(_client.IsConnected) _client.Disconnect(true);
-			}finally{
-				_client.Dispose();
-				_client = null;
-			}
+			PopClient.Quit(_client);
+			_client = null;
 		}
 	}
 }
