@@ -158,7 +158,7 @@ namespace RMMailDataCtrl
 					return false;
 				}
 			}else{
-				return false;
+				return true;
 			}
 		}
 	}

@@ -127,8 +127,11 @@ namespace RMMailDataCtrl
 				SmtpClient=null;
 				throw new Exception("接続に失敗しました");
 			}
-			SmtpClient.SendMail(mw);
-			SmtpClient.Close();
+			try{
+				SmtpClient.SendMail(mw);
+			}finally{
+				SmtpClient.Close();
+			}
 		}
 
 		/// <summary>

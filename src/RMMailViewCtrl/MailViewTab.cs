@@ -693,10 +693,9 @@ namespace RMMailViewCtrl
 
 				int fileIndex = 0;
 				// The file image list holds indexes 0 to 9, so a count of 1 to 9 selects its
-				// numbered icon. More than 9 attachments falls back to index 0, the same as no
-				// attachments.
+				// numbered icon. More than 9 attachments shows the icon for 9.
 				if( mReader.FileCount > 9 ){
-					fileIndex = 0;
+					fileIndex = 9;
 				} else {
 					fileIndex = mReader.FileCount;
 				}
@@ -761,7 +760,7 @@ namespace RMMailViewCtrl
 					}
 					
 					// The result is the count of messages fetched. The completion handler treats
-					// any count above zero as new mail, and a failure reports 0.
+					// any count above zero as new mail, and a failure reports its message.
 					e.Result = arrMailData.Length;
 				}
 				else {
@@ -770,8 +769,9 @@ namespace RMMailViewCtrl
 
 				popAccess.Close();
 			} 
-			catch( System.Exception ) {
-				e.Result = 0;
+			catch( System.Exception ex ) {
+				e.Result = "[" + _accountSetting.AccountName + "] " + ex.Message;
+				popAccess.Close();
 			}
 		}
 
@@ -821,8 +821,11 @@ namespace RMMailViewCtrl
 			// worker's list comparison.
 			DeleteMailList();
 			this.FinishReceive();
+			if( e.Result is string ){
+				this.labelStatusText.Text = (string)e.Result;
+			}
 			//未読ありでアカウントの状態変更
-			if( (int)e.Result > 0 ){
+			if( e.Result is int && (int)e.Result > 0 ){
 				_state = ACCOUNT_STATE_NEWMAIL;
 			} else {
 				_state = ACCOUNT_STATE_NONE;
@@ -839,7 +842,7 @@ namespace RMMailViewCtrl
 
 				int count = 0;
 				// Progress 0 is sent before connecting, so the items to remove are flagged on the
-				// UI thread even if the connection later fails.
+				// UI thread. If the deletion fails, the completion handler clears the flags again.
 				this.backgroundWorkerDelete.ReportProgress( 0, deleteUIDList );
 
 				this.popAccess = new PopAccess( 
@@ -880,6 +883,7 @@ namespace RMMailViewCtrl
 			}
 			catch ( System.Exception ex ){
 				e.Result = "[" + _accountSetting.AccountName + "] " + ex.Message;
+				popAccess.Close();
 			}
 		}
 
@@ -913,9 +917,20 @@ namespace RMMailViewCtrl
 
 		private void backgroundWorkerDelete_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// Removes the items flagged when the deletion started.
-			DeleteMailList();
+			if( e.Result == null ){
+				// Removes the items flagged when the deletion started.
+				DeleteMailList();
+			}
+			else {
+				// 削除に失敗したメールはサーバーに残っているので、一覧にも残す
+				foreach( ListViewItem lvitem in this.listViewMail.Items ){
+					((MailItem)lvitem).DeleteFlag = false;
+				}
+			}
 			this.FinishReceive();
+			if( e.Result != null ){
+				this.labelStatusText.Text = (string)e.Result;
+			}
 			// After deletion the account always returns to none, whatever the result.
 			_state = ACCOUNT_STATE_NONE;
 		}

@@ -100,7 +100,8 @@ namespace RMMail.Tests
 			using(Form form = new Form()){
 				server.Deliver("1.m", MailAccessTests.Multipart);
 				server.Deliver("2.m", "From: two@example.com\nSubject: two\nDate: Tue, 02 Jan 2024 09:00:00 +0000\n\n2\n");
-				MailViewTab tab = new MailViewTab(Account(server, "a", 0), new AppSetting("RMMailApp.config"));
+				AccountSetting account = Account(server, "a", 0);
+				MailViewTab tab = new MailViewTab(account, new AppSetting("RMMailApp.config"));
 				form.Controls.Add(tab);
 				form.Show();
 				tab.ReceiveMail();
@@ -137,6 +138,15 @@ namespace RMMail.Tests
 				WaitWhile(() => tab.State == MailViewTab.ACCOUNT_STATE_DELETING);
 				Assert.Equal("two", tab.listViewMail.Items.Cast<ListViewItem>().Single().Text);
 				Assert.Single(server.Messages());
+
+				// 削除に失敗したときはチェックしたメールを一覧に残し、エラーを表示する
+				tab.listViewMail.Items[0].Selected = true;
+				tab.ExecuteDelete();
+				account.PopUserPassword = "wrong";
+				tab.DeleteMail();
+				WaitWhile(() => tab.State == MailViewTab.ACCOUNT_STATE_DELETING);
+				Assert.Equal("two", tab.listViewMail.Items.Cast<ListViewItem>().Single().Text);
+				Assert.Contains("接続できません", Find<Label>(tab, "labelStatusText").Text);
 			}
 			File.Delete(ConfigPath("RMMailApp.config"));
 		}
