@@ -26,16 +26,16 @@ namespace RMMailDataCtrl
 		/// <summary>
 		/// SMTPアクセス
 		/// </summary>
-		/// <param name="PopServer">SMTPサーバーのアドレス</param>
-		/// <param name="PopPort">SMTPサーバーのポート番号</param>
+		/// <param name="SmtpServer">SMTPサーバーのアドレス</param>
+		/// <param name="SmtpPort">SMTPサーバーのポート番号</param>
 		/// <param name="UserId">SMTPサーバーに接続するためのユーザーid</param>
 		/// <param name="Password">SMTPサーバーに接続するためのユーザーパスワード</param>
 		/// <param name="SmtpAuth">SMTP認証</param>
 		/// <param name="PopBeforeSmtp">POP before SMTP</param>
 		/// <param name="PopClient">POP before SMTP認証の場合に使用します</param>
-		public SmtpAccess(string PopServer,int PopPort,string UserId,string Password,bool SmtpAuth,bool PopBeforeSmtp,PopClient PopClient){
-			_smtpServer=PopServer;
-			_smtpPort=PopPort;
+		public SmtpAccess(string SmtpServer,int SmtpPort,string UserId,string Password,bool SmtpAuth,bool PopBeforeSmtp,PopClient PopClient){
+			_smtpServer=SmtpServer;
+			_smtpPort=SmtpPort;
 			_userId=UserId;
 			_password=Password;
 			_smtpAuth=SmtpAuth;
