@@ -742,7 +742,7 @@ namespace RMMailViewCtrl
 						arrMailData = popAccess.MailList(false, false);
 					}
 					else {
-						arrMailData = popAccess.NoReadMailList( (string[])e.Argument, false, false );
+						arrMailData = popAccess.NoReadMailList( curMailList, false, false );
 					}
 				}
 
